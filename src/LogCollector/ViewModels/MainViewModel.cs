@@ -296,7 +296,7 @@ namespace LogTool
             IsBusy = true;
 
 
-            foreach (var item in InputConfig.Inputs)
+            foreach (dynamic item in InputConfig.Inputs)
             {
                 Thread.Sleep(100);
                 Message = string.Format("{0}/{1} Collecting {2}...", CurrentProcess, TotalProcess, item.Name);
