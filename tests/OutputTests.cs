@@ -46,7 +46,7 @@ namespace LogTool.Tests
             Assert.Equal(Path.Combine(folder, "diagnose.txt"), results[2]);
             Assert.Equal("a", File.ReadAllText(Path.Combine(folder, "folder_logs", "sub", "a.log")));
             Assert.Contains(Environment.MachineName, File.ReadAllText(results[2]));
-            Assert.Contains("/select," + folder, File.ReadAllText(_dir.Combine("explorer.log")));
+            Assert.Contains("/select," + folder, _dir.WaitForFile("explorer.log"));
         }
 
         [Fact]

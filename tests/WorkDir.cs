@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,10 +28,28 @@ namespace LogTool.Tests
             return System.IO.Path.Combine(Path, System.IO.Path.Combine(parts));
         }
 
+        /// <summary>
+        /// The text of a file that a process started by the code under test writes, once it is there.
+        /// </summary>
+        public string WaitForFile(string name)
+        {
+            var path = Combine(name);
+            for (int i = 0; i < 50 && !File.Exists(path); i++) Thread.Sleep(100);
+            Thread.Sleep(100);
+            return File.ReadAllText(path);
+        }
+
         public void Dispose()
         {
             Environment.CurrentDirectory = _oldDirectory;
-            Directory.Delete(Path, true);
+            try
+            {
+                Directory.Delete(Path, true);
+            }
+            catch (IOException)
+            {
+                // explorer.exe, started by Output(), may still be writing its log here
+            }
         }
     }
 }

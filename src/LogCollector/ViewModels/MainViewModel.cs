@@ -317,6 +317,7 @@ namespace LogTool
 
           
             currentDirName = GetOutputName();
+            Directory.CreateDirectory(GetCurrentSavePath());
             foreach (OutputItem item in OutputConfig.Outputs)
             {
                 string typeString = item.Type.ToString();
