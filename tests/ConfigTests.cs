@@ -87,5 +87,17 @@ namespace LogTool.Tests
                 if (!process.HasExited) process.Kill();
             }
         }
+
+        [Fact]
+        public void DeleteLog_WhenTheReportCannotBeWritten_IsNoLongerBusy()
+        {
+            Directory.CreateDirectory(_dir.Combine("err.txt"));
+            var vm = new MainViewModel();
+            vm.CommonConfig.StopProcessNames = "lt-none.exe";
+
+            Assert.ThrowsAny<Exception>(() => typeof(MainViewModel).GetMethod("DeleteLog", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null));
+
+            Assert.False(vm.IsBusy);
+        }
     }
 }

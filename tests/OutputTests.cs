@@ -50,6 +50,19 @@ namespace LogTool.Tests
         }
 
         [Fact]
+        public void Output_AfterAFailedOutput_RunsAgain()
+        {
+            var vm = NewViewModel(Directory.CreateDirectory(_dir.Combine("src")).FullName);
+            File.WriteAllText(_dir.Combine("out"), "a file where the save folder goes");
+            Assert.ThrowsAny<Exception>(() => vm.Output());
+            File.Delete(_dir.Combine("out"));
+
+            vm.Output();
+
+            Assert.Single(Directory.GetDirectories(_dir.Combine("out")));
+        }
+
+        [Fact]
         public void Output_WithIsCompress_ZipsTheFolderWithPassword()
         {
             var vm = NewViewModel(Directory.CreateDirectory(_dir.Combine("src")).FullName);

@@ -294,7 +294,9 @@ namespace LogTool
 
             CurrentProcess = 0;
             IsBusy = true;
-
+            string directoryPath = null;
+            try
+            {
 
             foreach (dynamic item in InputConfig.Inputs)
             {
@@ -341,7 +343,6 @@ namespace LogTool
                 writer.Write(sb.ToString());
             }
 
-            string directoryPath = null;
          
             if (CommonConfig.IsCompress)
             {
@@ -354,7 +355,11 @@ namespace LogTool
             }
 
             JsonHelper.Serialize<OutputConfig>(outputSavePath, _OutputConfig);
-            IsBusy = false;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
             if (directoryPath != null)
                 Process.Start("explorer.exe", "/select,\"" + directoryPath + "\"");
 
@@ -490,6 +495,8 @@ namespace LogTool
         {
 
             IsBusy = true;
+            try
+            {
             var deleteName = OutputConfig.Outputs.Select(m => (OutputItem)m).Where(m => m.Type == OutputType.CopyFile || m.Type == OutputType.CopyFolder);
 
             TotalProcess = deleteName.Count();
@@ -583,8 +590,11 @@ namespace LogTool
                 }
                 Process.Start("explorer.exe", "err.txt");
             }
-
-            IsBusy = false;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
 
         }
 
