@@ -25,8 +25,8 @@ namespace LogTool
         {
             if (e.Args == null || e.Args.Length == 0)
             {
-                var s = new SimpleWindow();
-                s.ShowDialog();
+                var simpleWindow = new SimpleWindow();
+                simpleWindow.ShowDialog();
             }
             else
             {

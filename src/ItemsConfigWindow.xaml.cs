@@ -16,9 +16,9 @@ namespace LogTool
 			this.InitializeComponent();
 		}
 
-		internal void SetItems<EnumType>(IEnumerable<object> itens, System.Type type)
+		internal void SetItems<EnumType>(IEnumerable<object> items, System.Type type)
 		{
-			var vm = new ItemsConfigViewModel<EnumType>(itens, type);
+			var vm = new ItemsConfigViewModel<EnumType>(items, type);
 			this.DataContext = vm;
 		}
 

@@ -8,25 +8,25 @@ namespace LogTool
 		/// <summary>
 		/// 保存为Json格式
 		/// </summary>
-		/// <param name="outputSavePath">路径</param>
+		/// <param name="path">路径</param>
 		/// <param name="config">保存的对象</param>
 		/// <typeparam name="T"></typeparam>
-		internal static void Serialize<T>(string outputSavePath, T config)
+		internal static void Serialize<T>(string path, T config)
 		{
 			var configText = JsonConvert.SerializeObject(config, Formatting.Indented);
-			File.WriteAllText(outputSavePath, configText);
+			File.WriteAllText(path, configText);
 		}
 
 		/// <summary>
 		/// 反序列化
 		/// </summary>
-		/// <param name="inputSavePath"></param>
+		/// <param name="path"></param>
 		/// <typeparam name="T">想得到的类型</typeparam>
 		/// <returns></returns>
-		internal static T Deserialize<T>(string inputSavePath)
+		internal static T Deserialize<T>(string path)
 		{
-			if (!File.Exists(inputSavePath)) return default(T);
-			var config = File.ReadAllText(inputSavePath);
+			if (!File.Exists(path)) return default(T);
+			var config = File.ReadAllText(path);
 			var result = JsonConvert.DeserializeObject<T>(config);
 			return result;
 		}

@@ -10,11 +10,11 @@ namespace LogTool.Actions
     class CopyFileAction : IAction
     {
 
-        public string Execute(OutputItem outpuItem)
+        public string Execute(OutputItem outputItem)
         {
             try
             {
-                var item = (CopyLogEx)(outpuItem);
+                var item = (CopyLogEx)outputItem;
                 var savePath = MainViewModel.ShareInstance.GetCurrentSavePath();
                 var relativePath = item.Parameter;
                 if (relativePath != null) relativePath = MainViewModel.ExpandEnvironmentVariables(relativePath);

@@ -157,15 +157,15 @@ namespace LogTool.Model
             }
         }
 
-        public static void Copy(Object temp, Object target)
+        public static void Copy(Object source, Object target)
         {
-            var properties = temp.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
+            var properties = source.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
             var list = properties.ToList();
             foreach (var item in list)
             {
                 try
                 {
-                    var value = item.GetValue(temp);
+                    var value = item.GetValue(source);
                     var name = item.Name;
                     target.GetType().GetProperty(name).SetValue(target,value);
                 }
@@ -221,9 +221,9 @@ namespace LogTool.Model
             {
                 
             }
-            public CopyLogEx(OutputItem temp)
+            public CopyLogEx(OutputItem item)
             {
-                OutputItem.Copy(temp, this);
+                OutputItem.Copy(item, this);
             }
 
             [DisplayName("是否可以清理")]

@@ -305,8 +305,8 @@ namespace LogTool
 
                 if (item.Value == "log666" || item.Value == "l6")
                 {
-                    var currentAssemblyCatalog = Assembly.GetEntryAssembly();
-                    Process.Start(currentAssemblyCatalog.Location, "d");
+                    var entryAssembly = Assembly.GetEntryAssembly();
+                    Process.Start(entryAssembly.Location, "d");
                     DispatcherHelper.CheckBeginInvokeOnUI(() => System.Windows.Application.Current.Shutdown());
                     break;
                 }
@@ -328,9 +328,9 @@ namespace LogTool
                 Message = string.Format("{0}/{1} Collecting {2}...", CurrentProcess, TotalProcess, item.Name);
                 CurrentProcess++;
                
-                var s = Container.GetExportedValue<IAction>(typeString);
-                s.UpdateMessage(UpdateMessage);
-                string result = s.Execute(item);
+                var action = Container.GetExportedValue<IAction>(typeString);
+                action.UpdateMessage(UpdateMessage);
+                string result = action.Execute(item);
                 item.Result = result;
                 sb.AppendFormat("{0}:{1}", item.Name, result );
                 sb.AppendLine();
@@ -438,14 +438,14 @@ namespace LogTool
                 }
             }
 
-            var PrefixstName = CommonConfig.PrefixName;
-            if (!string.IsNullOrEmpty(PrefixstName))
-                PrefixstName += "_";
+            var prefixName = CommonConfig.PrefixName;
+            if (!string.IsNullOrEmpty(prefixName))
+                prefixName += "_";
 
             if (!string.IsNullOrEmpty(concatStrings))
                 concatStrings += "_";
 
-            var name = string.Format("{0}{1}{2}", PrefixstName, concatStrings, DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss"));
+            var name = string.Format("{0}{1}{2}", prefixName, concatStrings, DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss"));
 
 
             return name;
@@ -497,9 +497,9 @@ namespace LogTool
             IsBusy = true;
             try
             {
-            var deleteName = OutputConfig.Outputs.Select(m => (OutputItem)m).Where(m => m.Type == OutputType.CopyFile || m.Type == OutputType.CopyFolder);
+            var deleteItems = OutputConfig.Outputs.Select(m => (OutputItem)m).Where(m => m.Type == OutputType.CopyFile || m.Type == OutputType.CopyFolder);
 
-            TotalProcess = deleteName.Count();
+            TotalProcess = deleteItems.Count();
             CurrentProcess = 0;
             StringBuilder logSb = new StringBuilder();
 
@@ -542,7 +542,7 @@ namespace LogTool
 
 
             CopyLogEx outputItem = null;
-            foreach (var item in deleteName)
+            foreach (var item in deleteItems)
             {
                 Thread.Sleep(100);
                 Message = string.Format("{0}/{1} deleteing log {2}...", CurrentProcess, TotalProcess, item.Name);
@@ -673,12 +673,12 @@ namespace LogTool
 
                 Match match = Regex.Match(path, pattern);
                 if (match.Groups.Count < 4) return null;
-                string total = match.Groups[1].Value;
+                string rootKey = match.Groups[1].Value;
 
                 path = match.Groups[2].Value;
                 string key = match.Groups[3].Value;
                 string value = null;
-                switch (total)
+                switch (rootKey)
                 {
                     case "HKEY_CLASSES_ROOT":
                         Microsoft.Win32.RegistryKey resultCR = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(path);
