@@ -94,7 +94,6 @@ namespace LogTool
         {
             try
             {
-                var dg = sender as DataGrid;
                 if (e.OriginalSource is TextBlock)
                 {
                     string path = (e.OriginalSource as TextBlock).Text;

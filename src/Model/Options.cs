@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Reflection;
 using System.ComponentModel;
 using GalaSoft.MvvmLight;
@@ -160,8 +159,7 @@ namespace LogTool.Model
         public static void Copy(Object source, Object target)
         {
             var properties = source.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
-            var list = properties.ToList();
-            foreach (var item in list)
+            foreach (var item in properties)
             {
                 try
                 {

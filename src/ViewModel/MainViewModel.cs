@@ -374,7 +374,6 @@ namespace LogTool
         {
             string sourcePath = MainViewModel.ShareInstance.GetCurrentSavePath();
  
-            DirectoryInfo di = new DirectoryInfo(sourcePath);
 
 
             string saveDirPath = ExpandEnvironmentVariables(CommonConfig.SavePath);
